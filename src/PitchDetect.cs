@@ -1022,10 +1022,12 @@ public class PitchDetect : MonoBehaviour {
 
     void ShowBanner()
     {
+        ShowAds();
     }
 
     void HideBanner()
     {
+        HideAds();
     }
 
     public void ShowAds()

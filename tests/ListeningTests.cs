@@ -23,8 +23,10 @@ public class ListeningTests
 		// Below the mic and help buttons: the four best keys, each with its correlation.
 		Assert.Equal(key, Engine.drawn[3]);
 		for (int i = 3; i < 11; i += 2)
+		{
 			Assert.Matches(@"^[A-G]#? (Major|Minor)$", Engine.drawn[i]);
-		Assert.Matches(@"^Correlation: \d+%$", Engine.drawn[4]);
+			Assert.Matches(@"^Correlation: \d+%$", Engine.drawn[i + 1]);
+		}
 	}
 
 	[Fact]

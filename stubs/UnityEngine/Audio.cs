@@ -54,7 +54,6 @@ namespace UnityEngine
 
 		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
 		{
-			End(deviceName);
 			List<float> sound = new List<float>();
 			using (WaveFileReader reader = new WaveFileReader(Path.Combine(folder, deviceName + ".wav")))
 			{
@@ -63,8 +62,8 @@ namespace UnityEngine
 				while (provider.Read(frame) == frame.Length)
 					sound.Add(frame[0]);
 			}
-			AudioClip clip = new AudioClip { name = deviceName, samples = lengthSec * frequency, frequency = frequency, sound = sound.ToArray(), start = Time.time };
-			recordings.Add(deviceName, clip);
+			AudioClip clip = new AudioClip { samples = lengthSec * frequency, frequency = frequency, sound = sound.ToArray(), start = Time.time };
+			recordings[deviceName] = clip;
 			return clip;
 		}
 

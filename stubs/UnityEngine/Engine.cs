@@ -40,7 +40,6 @@ namespace UnityEngine
 				Resume(due.Value);
 			}
 			drawn.Clear();
-			GUI.enabled = true;
 			Send("OnGUI");
 			tapped = null;
 			pressed = null;

@@ -42,8 +42,9 @@ public static class Program
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
-			Console.WriteLine("== " + line.Trim());
-			string[] words = line.Trim().Split(' ', 2);
+			line = line.Trim();
+			Console.WriteLine("== " + line);
+			string[] words = line.Split(' ', 2);
 			string argument = words.Length > 1 ? words[1] : "";
 			if (words[0] == "tap")
 				Engine.Frame(tap: argument);

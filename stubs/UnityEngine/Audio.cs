@@ -39,7 +39,7 @@ namespace UnityEngine
 
 	public static class Microphone
 	{
-		// The folder that holds a .wav file a device; the host and the tests set it.
+		// The folder that holds one .wav file per device; the host and the tests set it.
 		public static string folder = "";
 		static readonly Dictionary<string, AudioClip> recordings = new Dictionary<string, AudioClip>();
 

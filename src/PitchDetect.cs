@@ -689,7 +689,9 @@ public class PitchDetect : MonoBehaviour {
         // resets it.
         fullScreenTimer -= Time.deltaTime;
 
-        if (oldAnalyzing && !newAnalyzing)
+        // The listen button's countdown logs these itself when it ends, so its analysis is not
+        // logged here.
+        if (oldAnalyzing && !newAnalyzing && !analyzeAds && !showResults)
         {
             Playtomic.Log.LevelCounterMetric("Keys", key);
             Playtomic.Log.LevelCounterMetric("DetectionProfiles", "_" + keyDetectionProfile.ToString());

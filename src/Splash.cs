@@ -25,6 +25,7 @@ public class Splash : MonoBehaviour {
 		
 		// Fills the whole design area, so the image is scaled to screen width.
 		GUI.DrawTexture(new Rect(0, 0, virtualScreen.x, virtualScreen.y), bg);
+		GUILayout.BeginArea(new Rect(0, 0, virtualScreen.x, virtualScreen.y));
 		GUILayout.EndArea();
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine), which can't be had here: immediate-mode GUI with no
 // renderer. Each control drawn adds a line to Engine.drawn; the control that the host names is
 // tapped.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -63,8 +64,21 @@ namespace UnityEngine
 			return value;
 		}
 
-		public static void BeginArea(Rect screenRect) { }
-		public static void EndArea() { }
+		static int areas;
+
+		public static void BeginArea(Rect screenRect)
+		{
+			areas++;
+		}
+
+		// Like the engine, an area can't be ended before it is begun.
+		public static void EndArea()
+		{
+			if (areas == 0)
+				throw new InvalidOperationException("GUILayout.EndArea was called with no area begun.");
+			areas--;
+		}
+
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
 		public static void BeginHorizontal() { }

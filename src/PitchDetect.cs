@@ -798,7 +798,7 @@ public class PitchDetect : MonoBehaviour {
     {
         for (int i = 0; i < 12; i++)
         {
-            string noteName = notes[i] as string;
+            string noteName = notes[i];
             string pairName = noteName + " " + tonality;
             List<float> listDifFreqs = new List<float>();
             List<float> listSquaredFreqs = new List<float>();
@@ -850,7 +850,7 @@ public class PitchDetect : MonoBehaviour {
 		
 		
 		for (int i = 0; i < rankings.Count; i++){
-			string noteName = rankings[i].NoteName.ToString();
+			string noteName = rankings[i].NoteName;
 			string pairName = noteName + " " + tonality;
 			float noteFrequency = rankings[i].NoteFrequency;
 			float avgFrequency = newAvgFreqs;

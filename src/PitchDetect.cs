@@ -794,7 +794,7 @@ public class PitchDetect : MonoBehaviour {
 		certainty = Mathf.Round((sortedCorrelations[0].Value + 1) / 2 * 100);
 	}
 	
-	void Correlate(string tonality, Dictionary<string, float> weights, float newAvgWeights, float newAvgFreqs)
+	void Correlate(string tonality, Dictionary<string, float> weights, float avgWeight, float avgFrequency)
     {
         for (int i = 0; i < 12; i++)
         {
@@ -813,9 +813,7 @@ public class PitchDetect : MonoBehaviour {
                     noteIndex += 12;
 
                 float noteFrequency = noteOccurences[j];
-                float avgFrequency = newAvgFreqs;
                 float thisWeight = weights[notes[noteIndex]];
-                float avgWeight = newAvgWeights;
 
                 // Covariance term. The two lists below hold each side's squared deviation for the
                 // normalising denominator.
@@ -846,16 +844,14 @@ public class PitchDetect : MonoBehaviour {
         }
     }
 	
-	void PerformCorrelation(string tonality, Dictionary<string, float> weights, float newAvgWeights, float newAvgFreqs){
+	void PerformCorrelation(string tonality, Dictionary<string, float> weights, float avgWeight, float avgFrequency){
 		
 		
 		for (int i = 0; i < rankings.Count; i++){
 			string noteName = rankings[i].NoteName;
 			string pairName = noteName + " " + tonality;
 			float noteFrequency = rankings[i].NoteFrequency;
-			float avgFrequency = newAvgFreqs;
 			float thisWeight = weights[noteName];
-			float avgWeight = newAvgWeights;
 			
 			// Per-note product of deviations over their combined magnitude. Unlike Correlate, the
 			// deviations are not summed across notes.

@@ -748,11 +748,9 @@ public class PitchDetect : MonoBehaviour {
     }
 	
 	int CalculateNote(float pitchValue) {
-		int note = 0;
-
         // Semitones above 16.35 Hz, folded into one octave with % 12. 440 Hz gives ln(26.91) /
         // ln(1.0594631) = 57.0, and 57 % 12 = 9, which is notes[9] = "A".
-        note = Mathf.RoundToInt(((Mathf.Log(pitchValue / 16.35f) / Mathf.Log(kTwelvthRoot)) % 12));
+        int note = Mathf.RoundToInt(((Mathf.Log(pitchValue / 16.35f) / Mathf.Log(kTwelvthRoot)) % 12));
         // Rounding a value just under 12 yields 12. That is the same pitch class as 0, and it
         // would otherwise index past the 12 counters.
         if (note == 12)

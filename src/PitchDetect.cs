@@ -760,20 +760,13 @@ public class PitchDetect : MonoBehaviour {
 	}
 	
 	void CalculateKey(){
-		List<int> sortedOccurences = new List<int>(noteOccurences);
-		sortedOccurences.Sort();
-		sortedOccurences.Reverse();
 		// Mean note count. It is subtracted inside Correlate, so the result does not depend on the
 		// absolute number of detections.
 		float avgFreqs = (float)noteOccurences.Average();
-		float[] tempWeightsMajor = new float[weightsMajor.Count];
-		weightsMajor.Values.CopyTo(tempWeightsMajor, 0);
-		float[] tempWeightsMinor = new float[weightsMinor.Count];
-		weightsMinor.Values.CopyTo(tempWeightsMinor, 0);
 		// Mean profile weight. It centres the weights, which makes profiles on different scales
 		// (0.06 to 0.75 versus 0.15 to 22) comparable.
-		float avgWeightsMajor = tempWeightsMajor.Average();
-		float avgWeightsMinor = tempWeightsMinor.Average();
+		float avgWeightsMajor = weightsMajor.Values.Average();
+		float avgWeightsMinor = weightsMinor.Values.Average();
 		
 		Correlate("Major", weightsMajor, avgWeightsMajor, avgFreqs);
 		Correlate("Minor", weightsMinor, avgWeightsMinor, avgFreqs);
